@@ -692,3 +692,116 @@ namespace AVNOfflineRepSer.DwOfflineRepService
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.0.30319.1")]
     public delegate void saveAsyncBulkReportCompletedEventHandler(object sender, saveAsyncBulkReportCompletedEventArgs e);
 }
+
+namespace AVNOfflineRepSer.DwOfflineRepService
+{
+    /// <summary>
+    /// SOAP client of the DW report web service: queues, fetches and deletes bulk reports. Each
+    /// web method takes the input XML and returns one XML string.
+    /// </summary>
+    [System.Web.Services.WebServiceBindingAttribute(Name = "DwOfflineRepServiceSoap", Namespace = "http://tempuri.org/")]
+    public partial class DwOfflineRepClient : System.Web.Services.Protocols.SoapHttpClientProtocol
+    {
+        public DwOfflineRepClient(string url)
+        {
+            this.Url = url;
+        }
+
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/saveAsyncBulkReport", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string saveAsyncBulkReport(string inputXml)
+        {
+            object[] results = this.Invoke("saveAsyncBulkReport", new object[] { inputXml });
+            return ((string)(results[0]));
+        }
+
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/fetchAsyncBulkReport", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string fetchAsyncBulkReport(string inputXml, string flag)
+        {
+            object[] results = this.Invoke("fetchAsyncBulkReport", new object[] { inputXml, flag });
+            return ((string)(results[0]));
+        }
+
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/deleteAsyncBulkReport", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string deleteAsyncBulkReport(string inputXml)
+        {
+            object[] results = this.Invoke("deleteAsyncBulkReport", new object[] { inputXml });
+            return ((string)(results[0]));
+        }
+    }
+
+    public partial class deleteAsyncBulkReportCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private object[] results;
+
+        internal deleteAsyncBulkReportCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
+
+        public string Result
+        {
+            get
+            {
+                this.RaiseExceptionIfNecessary();
+                return ((string)(this.results[0]));
+            }
+        }
+    }
+
+    public partial class encryptPasswordCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private object[] results;
+
+        internal encryptPasswordCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
+
+        public string Result
+        {
+            get
+            {
+                this.RaiseExceptionIfNecessary();
+                return ((string)(this.results[0]));
+            }
+        }
+    }
+
+    public partial class fetchAsyncBulkReportCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private object[] results;
+
+        internal fetchAsyncBulkReportCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
+
+        public string Result
+        {
+            get
+            {
+                this.RaiseExceptionIfNecessary();
+                return ((string)(this.results[0]));
+            }
+        }
+    }
+
+    public partial class saveAsyncBulkReportCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private object[] results;
+
+        internal saveAsyncBulkReportCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
+
+        public string Result
+        {
+            get
+            {
+                this.RaiseExceptionIfNecessary();
+                return ((string)(this.results[0]));
+            }
+        }
+    }
+}

@@ -144,12 +144,11 @@ using AVN.DocAth.Helper;
 
             FtpWebResponse uploadResponse = (FtpWebResponse)ftpRequest.GetResponse();
             String value = uploadResponse.StatusDescription;
-            if (value == "sucess")
+            if (uploadResponse.StatusCode == FtpStatusCode.ClosingData)
             {
                 ifUploaded = true;
 
-                // The local file is deleted only when the server reply matches the compared text
-                // exactly.
+                // The local file is deleted only when the server replies 226, transfer complete.
                 if (File.Exists(sFileName))
                 {
                     File.Delete(sFileName);

@@ -4,7 +4,6 @@
 // /reports/ID/FILE_NAME. Start: mono DwRepServiceStub.exe PORT (listens on 127.0.0.1).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;

@@ -9,7 +9,6 @@ using Xunit;
 /// </summary>
 public class StandIns
 {
-    public static readonly string Folder = Path.GetDirectoryName(typeof(StandIns).Assembly.Location);
     public static readonly IniFile Settings = new IniFile(Path.Combine(Environment.CurrentDirectory, "AVNOfflineRepSettings.ini"));
     public SqlServerStub Sql;
 

@@ -691,10 +691,7 @@ namespace AVNOfflineRepSer.DwOfflineRepService
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.0.30319.1")]
     public delegate void saveAsyncBulkReportCompletedEventHandler(object sender, saveAsyncBulkReportCompletedEventArgs e);
-}
 
-namespace AVNOfflineRepSer.DwOfflineRepService
-{
     /// <summary>
     /// SOAP client of the DW report web service: queues, fetches and deletes bulk reports. Each
     /// web method takes the input XML and returns one XML string.

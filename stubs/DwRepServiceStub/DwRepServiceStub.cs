@@ -122,9 +122,10 @@ public class DwRepServiceStub
     /// </summary>
     private string Queue(string sInputXml)
     {
+        XDocument xInput;
         try
         {
-            XDocument.Parse(sInputXml);
+            xInput = XDocument.Parse(sInputXml);
         }
         catch (XmlException ex)
         {
@@ -132,7 +133,7 @@ public class DwRepServiceStub
         }
         int iId = ++_LastId;
         Report objReport = new Report { InputXml = sInputXml, FileName = "BulkReport_" + iId + ".pdf" };
-        objReport.Pdf = RenderPdf("Bulk report " + iId, XDocument.Parse(sInputXml).Root.Value);
+        objReport.Pdf = RenderPdf("Bulk report " + iId, xInput.Root.Value);
         _Reports[iId] = objReport;
         return Reply("", iId.ToString(), "0", "0", "Bulk report " + iId + " queued", null);
     }

@@ -100,10 +100,7 @@ public class SqlServerStub
                     }
                     else
                     {
-                        TdsWriter twReply = new TdsWriter();
-                        twReply.Error(40000, 16, "This server answers only the RPC requests of the report service.");
-                        twReply.Done(0xFD, 0x0002, 0);
-                        Send(stNet, twReply.ToArray());
+                        Send(stNet, ErrorReply(40000, 16, "This server answers only the RPC requests of the report service.", 0xFD));
                     }
                 }
             }
@@ -123,14 +120,12 @@ public class SqlServerStub
             bPassword[i] = (byte)(((iByte << 4) | (iByte >> 4)) & 0xFF);
         }
         string sDatabase = Encoding.Unicode.GetString(bLogin, BitConverter.ToUInt16(bLogin, 68), BitConverter.ToUInt16(bLogin, 70) * 2);
-        TdsWriter twReply = new TdsWriter();
         if (sUser != _User || Encoding.Unicode.GetString(bPassword) != _Password)
         {
-            twReply.Error(18456, 14, "Login failed for user '" + sUser + "'.");
-            twReply.Done(0xFD, 0x0002, 0);
-            Send(stNet, twReply.ToArray());
+            Send(stNet, ErrorReply(18456, 14, "Login failed for user '" + sUser + "'.", 0xFD));
             return false;
         }
+        TdsWriter twReply = new TdsWriter();
         twReply.EnvChange(1, Encoding.Unicode.GetBytes(sDatabase == "" ? Data.DataSetName : sDatabase), true);
         twReply.EnvChange(7, Collation, false);
         byte[] bName = Encoding.Unicode.GetBytes("SqlServerStub");
@@ -149,21 +144,17 @@ public class SqlServerStub
     /// </summary>
     private byte[] Rpc(byte[] bRequest)
     {
-        TdsWriter twReply = new TdsWriter();
         try
         {
-            return Rpc(bRequest, twReply);
+            return RunRpc(bRequest);
         }
         catch (Exception ex)
         {
-            twReply = new TdsWriter();
-            twReply.Error(50000, 16, ex.Message);
-            twReply.Done(0xFE, 0x0002, 0);
-            return twReply.ToArray();
+            return ErrorReply(50000, 16, ex.Message, 0xFE);
         }
     }
 
-    private byte[] Rpc(byte[] bRequest, TdsWriter twReply)
+    private byte[] RunRpc(byte[] bRequest)
     {
         TdsReader trRequest = new TdsReader(bRequest);
         trRequest.Position = (int)BitConverter.ToUInt32(bRequest, 0);
@@ -183,6 +174,7 @@ public class SqlServerStub
             dictParams[sName] = trRequest.Value();
         }
 
+        TdsWriter twReply = new TdsWriter();
         List<string[]> lstFTP;
         lock (Data)
         {
@@ -211,9 +203,7 @@ public class SqlServerStub
             }
             else
             {
-                twReply.Error(2812, 16, "Could not find stored procedure '" + sProc + "'.");
-                twReply.Done(0xFE, 0x0002, 0);
-                return twReply.ToArray();
+                return ErrorReply(2812, 16, "Could not find stored procedure '" + sProc + "'.", 0xFE);
             }
         }
         twReply.Bytes(new byte[] { 0x79, 0, 0, 0, 0 });
@@ -319,6 +309,17 @@ public class SqlServerStub
     private static bool Same(string sLeft, string sRight)
     {
         return sLeft != null && sRight != null && string.Equals(sLeft.TrimEnd(), sRight.TrimEnd(), StringComparison.OrdinalIgnoreCase);
+    }
+
+    /// <summary>
+    /// An error message followed by a DONE (0xFD) or DONEPROC (0xFE) token with the error flag.
+    /// </summary>
+    private static byte[] ErrorReply(int iNumber, int iClass, string sMessage, int iDoneToken)
+    {
+        TdsWriter twReply = new TdsWriter();
+        twReply.Error(iNumber, iClass, sMessage);
+        twReply.Done(iDoneToken, 0x0002, 0);
+        return twReply.ToArray();
     }
 
     private static byte[] ReadMessage(Stream stNet, out byte bType)

@@ -60,23 +60,29 @@ public class DBAction
         }
 
         SqlConnection objCon = new SqlConnection(_Constr);
-        objCon.Open();
+        try
+        {
+            objCon.Open();
 
-        // Both GetReportRequest overloads call the same procedure. This one does not send @Ou_Id,
-        // @Batch_id or @Report_Id.
-        SqlCommand objCom = new SqlCommand("CMN_DW_Report_Fetch_Request_SP", objCon);
-        objCom.CommandType = CommandType.StoredProcedure;
-        objCom.Parameters.Add("@ctxt_language", SqlDbType.Int).Value = _language;
-        objCom.Parameters.Add("@ctxt_service", SqlDbType.VarChar).Value = _Service;
-        objCom.Parameters.Add("@ctxt_user", SqlDbType.VarChar).Value = _User;
-        objCom.Parameters.Add("@Status", SqlDbType.VarChar).Value = Status;
+            // Both GetReportRequest overloads call the same procedure. This one does not send @Ou_Id,
+            // @Batch_id or @Report_Id.
+            SqlCommand objCom = new SqlCommand("CMN_DW_Report_Fetch_Request_SP", objCon);
+            objCom.CommandType = CommandType.StoredProcedure;
+            objCom.Parameters.Add("@ctxt_language", SqlDbType.Int).Value = _language;
+            objCom.Parameters.Add("@ctxt_service", SqlDbType.VarChar).Value = _Service;
+            objCom.Parameters.Add("@ctxt_user", SqlDbType.VarChar).Value = _User;
+            objCom.Parameters.Add("@Status", SqlDbType.VarChar).Value = Status;
 
-        SqlDataAdapter dap = new SqlDataAdapter(objCom);
-        DataTable dt = new DataTable();
-        dap.Fill(dt);
-        objCon.Close();
-        objCon = null;
-        return dt;
+            SqlDataAdapter dap = new SqlDataAdapter(objCom);
+            DataTable dt = new DataTable();
+            dap.Fill(dt);
+            return dt;
+        }
+        finally
+        {
+            objCon.Close();
+            objCon = null;
+        }
     }
 
     /// <summary>
@@ -113,26 +119,32 @@ public class DBAction
 
 
         SqlConnection objCon = new SqlConnection(_Constr);
-        objCon.Open();
+        try
+        {
+            objCon.Open();
 
-        SqlCommand objCom = new SqlCommand("CMN_DW_Report_Fetch_Request_SP", objCon);
-        objCom.CommandType = CommandType.StoredProcedure;
+            SqlCommand objCom = new SqlCommand("CMN_DW_Report_Fetch_Request_SP", objCon);
+            objCom.CommandType = CommandType.StoredProcedure;
 
-        objCom.Parameters.Add("@ctxt_language", SqlDbType.Int).Value = _language;
-        objCom.Parameters.Add("@ctxt_service", SqlDbType.VarChar).Value = _Service;
-        objCom.Parameters.Add("@ctxt_user", SqlDbType.VarChar).Value = _User;
-        objCom.Parameters.Add("@Status", SqlDbType.VarChar).Value = sStatus;
-        objCom.Parameters.Add("@Ou_Id", SqlDbType.Int).Value = iOuId;
-        objCom.Parameters.Add("@Batch_id", SqlDbType.VarChar).Value = sBatchId;
-        objCom.Parameters.Add("@Report_Id", SqlDbType.VarChar).Value = iReportId;
+            objCom.Parameters.Add("@ctxt_language", SqlDbType.Int).Value = _language;
+            objCom.Parameters.Add("@ctxt_service", SqlDbType.VarChar).Value = _Service;
+            objCom.Parameters.Add("@ctxt_user", SqlDbType.VarChar).Value = _User;
+            objCom.Parameters.Add("@Status", SqlDbType.VarChar).Value = sStatus;
+            objCom.Parameters.Add("@Ou_Id", SqlDbType.Int).Value = iOuId;
+            objCom.Parameters.Add("@Batch_id", SqlDbType.VarChar).Value = sBatchId;
+            objCom.Parameters.Add("@Report_Id", SqlDbType.VarChar).Value = iReportId;
 
 
-        SqlDataAdapter dap = new SqlDataAdapter(objCom);
-        DataTable dt = new DataTable();
-        dap.Fill(dt);
-        objCon.Close();
-        objCon = null;
-        return dt;
+            SqlDataAdapter dap = new SqlDataAdapter(objCom);
+            DataTable dt = new DataTable();
+            dap.Fill(dt);
+            return dt;
+        }
+        finally
+        {
+            objCon.Close();
+            objCon = null;
+        }
     }
 
     /// <summary>
@@ -175,24 +187,30 @@ public class DBAction
         }
 
         SqlConnection objCon = new SqlConnection(_Constr);
-        objCon.Open();
-        SqlCommand objCom = new SqlCommand("Cmn_DW_Report_Status_Update_Sp", objCon);
-        objCom.CommandType = CommandType.StoredProcedure;
+        try
+        {
+            objCon.Open();
+            SqlCommand objCom = new SqlCommand("Cmn_DW_Report_Status_Update_Sp", objCon);
+            objCom.CommandType = CommandType.StoredProcedure;
 
-        objCom.Parameters.Add("@ctxt_language", SqlDbType.Int).Value = _language;
-        objCom.Parameters.Add("@ctxt_service", SqlDbType.VarChar).Value = _Service;
-        objCom.Parameters.Add("@ctxt_user", SqlDbType.VarChar).Value = _User;
-        objCom.Parameters.Add("@ou_id", SqlDbType.Int).Value = OUId;
-        objCom.Parameters.Add("@batch_id", SqlDbType.VarChar).Value = sBatchId;
-        objCom.Parameters.Add("@status", SqlDbType.VarChar).Value = sStatus;
-        objCom.Parameters.Add("@report_id", SqlDbType.VarChar).Value = ReportId;
-        objCom.Parameters.Add("@error_type", SqlDbType.Int).Value = Error_Type;
-        objCom.Parameters.Add("@error_id", SqlDbType.Int).Value = ErrorId;
-        objCom.Parameters.Add("@error_desc", SqlDbType.VarChar).Value = ErrorDesc;
+            objCom.Parameters.Add("@ctxt_language", SqlDbType.Int).Value = _language;
+            objCom.Parameters.Add("@ctxt_service", SqlDbType.VarChar).Value = _Service;
+            objCom.Parameters.Add("@ctxt_user", SqlDbType.VarChar).Value = _User;
+            objCom.Parameters.Add("@ou_id", SqlDbType.Int).Value = OUId;
+            objCom.Parameters.Add("@batch_id", SqlDbType.VarChar).Value = sBatchId;
+            objCom.Parameters.Add("@status", SqlDbType.VarChar).Value = sStatus;
+            objCom.Parameters.Add("@report_id", SqlDbType.VarChar).Value = ReportId;
+            objCom.Parameters.Add("@error_type", SqlDbType.Int).Value = Error_Type;
+            objCom.Parameters.Add("@error_id", SqlDbType.Int).Value = ErrorId;
+            objCom.Parameters.Add("@error_desc", SqlDbType.VarChar).Value = ErrorDesc;
 
 
-        objCom.ExecuteNonQuery();
-        objCon.Close();
+            objCom.ExecuteNonQuery();
+        }
+        finally
+        {
+            objCon.Close();
+        }
     }
 
     /// <summary>
@@ -235,21 +253,27 @@ public class DBAction
         }
 
         SqlConnection objCon = new SqlConnection(_Constr);
-        objCon.Open();
-        SqlCommand objCom = new SqlCommand("Cmn_Dw_Report_Error_Log_Sp", objCon);
-        objCom.CommandType = CommandType.StoredProcedure;
-        objCom.Parameters.Add("@ctxt_language", SqlDbType.Int).Value = _language;
-        objCom.Parameters.Add("@ctxt_service", SqlDbType.VarChar).Value = _Service;
-        objCom.Parameters.Add("@ctxt_user", SqlDbType.VarChar).Value = _User;
-        objCom.Parameters.Add("@ou_id", SqlDbType.Int).Value = OUId;
-        objCom.Parameters.Add("@batch_id", SqlDbType.VarChar).Value = sBatchId;
-        objCom.Parameters.Add("@report_id", SqlDbType.VarChar).Value = ReportId;
-        objCom.Parameters.Add("@rep_category", SqlDbType.VarChar).Value = ReportCat;
-        objCom.Parameters.Add("@error_id", SqlDbType.Int).Value = ErrorId;
-        objCom.Parameters.Add("@error_desc", SqlDbType.VarChar).Value = ErrorDesc;
-        objCom.Parameters.Add("@error_occured_at", SqlDbType.VarChar).Value = ErrorAt;
-        objCom.ExecuteNonQuery();
-        objCon.Close();
+        try
+        {
+            objCon.Open();
+            SqlCommand objCom = new SqlCommand("Cmn_Dw_Report_Error_Log_Sp", objCon);
+            objCom.CommandType = CommandType.StoredProcedure;
+            objCom.Parameters.Add("@ctxt_language", SqlDbType.Int).Value = _language;
+            objCom.Parameters.Add("@ctxt_service", SqlDbType.VarChar).Value = _Service;
+            objCom.Parameters.Add("@ctxt_user", SqlDbType.VarChar).Value = _User;
+            objCom.Parameters.Add("@ou_id", SqlDbType.Int).Value = OUId;
+            objCom.Parameters.Add("@batch_id", SqlDbType.VarChar).Value = sBatchId;
+            objCom.Parameters.Add("@report_id", SqlDbType.VarChar).Value = ReportId;
+            objCom.Parameters.Add("@rep_category", SqlDbType.VarChar).Value = ReportCat;
+            objCom.Parameters.Add("@error_id", SqlDbType.Int).Value = ErrorId;
+            objCom.Parameters.Add("@error_desc", SqlDbType.VarChar).Value = ErrorDesc;
+            objCom.Parameters.Add("@error_occured_at", SqlDbType.VarChar).Value = ErrorAt;
+            objCom.ExecuteNonQuery();
+        }
+        finally
+        {
+            objCon.Close();
+        }
     }
 
     /// <summary>
@@ -279,19 +303,24 @@ public class DBAction
                             " AND ISNULL(dffld_comp_name,@comp_name) = @comp_name";
 
         SqlConnection objCon = new SqlConnection(_Constr);
-        objCon.Open();
+        try
+        {
+            objCon.Open();
 
-        SqlCommand objCom = new SqlCommand(strCommand, objCon);
-        objCom.CommandType = CommandType.Text;
-        // A null component is sent as an empty string.
-        objCom.Parameters.Add("@comp_name", SqlDbType.VarChar).Value = sComponent ?? "";
+            SqlCommand objCom = new SqlCommand(strCommand, objCon);
+            objCom.CommandType = CommandType.Text;
+            // A null component is sent as an empty string.
+            objCom.Parameters.Add("@comp_name", SqlDbType.VarChar).Value = sComponent ?? "";
 
-        SqlDataAdapter dap = new SqlDataAdapter(objCom);
-        DataTable dt = new DataTable();
-        dap.Fill(dt);
-        objCon.Close();
-        objCon = null;
-
-        return dt;
+            SqlDataAdapter dap = new SqlDataAdapter(objCom);
+            DataTable dt = new DataTable();
+            dap.Fill(dt);
+            return dt;
+        }
+        finally
+        {
+            objCon.Close();
+            objCon = null;
+        }
     }
 }

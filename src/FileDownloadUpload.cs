@@ -132,7 +132,8 @@ using AVN.DocAth.Helper;
             }
             catch (WebException ex)
             {
-                String status = ((FtpWebResponse)ex.Response).StatusDescription;
+                // A failure with no server reply, such as a refused connection, has no Response.
+                String status = ((FtpWebResponse)ex.Response)?.StatusDescription;
                 ifUploaded = false;
                 throw;
             }
@@ -140,6 +141,10 @@ using AVN.DocAth.Helper;
             {
                 ifUploaded = false;
                 throw;
+            }
+            finally
+            {
+                fs.Close();
             }
 
             FtpWebResponse uploadResponse = (FtpWebResponse)ftpRequest.GetResponse();
@@ -154,6 +159,7 @@ using AVN.DocAth.Helper;
                     File.Delete(sFileName);
                 }
             }
+            uploadResponse.Close();
 
             return ifUploaded;
         }

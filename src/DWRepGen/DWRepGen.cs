@@ -433,7 +433,8 @@ namespace DWRepGen
 
                 }
 
-                if (desc == "1" ||sReturnCode=="F")
+                // An F reply on an INP report request was logged and marked E above.
+                if ((desc == "1" ||sReturnCode=="F") && !(sReturnCode == "F" && sBatch_Status == "INP" && sReport_Flag=="R"))
                 {
                     Gen.ErrorLog(iOuId, sBatchId, iResult, sRep_Category, iStatus, txtOutFile, "Web Service");
                     DB.RequestStatusUpdate(iOuId, sBatchId, iResult, "E", iRpStatus, iStatus, txtOutFile);

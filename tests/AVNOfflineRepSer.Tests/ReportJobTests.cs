@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Xml;
 using Xunit;
@@ -79,6 +80,28 @@ public class ReportJobTests
         Assert.Contains("No bulk report 1317 to delete", StandIns.MonthlyLog());
         Assert.NotEmpty(_StandIns.ErrorLogRows("error_desc LIKE '%1317%' AND ou_id = '-915' AND batch_id = '~#~' AND report_id = '-915'"));
         Assert.Equal("C", drDone["BATCH_STATUS"]);
+    }
+
+    [Fact]
+    public void FailedStatusUpdateAndErrorLogGiveTheirConnectionBack()
+    {
+        // A pool of one connection: a call that kept its connection would leave the next one waiting.
+        DBAction objDB = new DBAction(StandIns.ConnectionString + ";Max Pool Size=1;Connect Timeout=2", 1, "DWRepGenService", "SYSTEM");
+        File.Move("TestData.xml", "TestData.xml.saved");
+        Directory.CreateDirectory("TestData.xml");
+        try
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Throws<SqlException>(() => objDB.RequestStatusUpdate(1, "POOL", 0, "E", 0, 0, ""));
+                Assert.Throws<SqlException>(() => objDB.PopulateErrorLog(1, "POOL", 0, "SALES", 0, "Data file not writable", "Test"));
+            }
+        }
+        finally
+        {
+            Directory.Delete("TestData.xml");
+            File.Move("TestData.xml.saved", "TestData.xml");
+        }
     }
 
     [Fact]

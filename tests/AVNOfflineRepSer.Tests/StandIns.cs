@@ -10,6 +10,8 @@ using Xunit;
 public class StandIns
 {
     public static readonly IniFile Settings = new IniFile(Path.Combine(Environment.CurrentDirectory, "AVNOfflineRepSettings.ini"));
+    public static readonly string ConnectionString = "server=" + Settings.INIRead("ServerInformation", "<Server Name>") + ";database=" + Settings.INIRead("ServerInformation", "<Database Name>")
+        + ";uid=" + Settings.INIRead("ServerInformation", "<User Name>") + ";pwd=" + Settings.INIRead("ServerInformation", "<Password>");
     public SqlServerStub Sql;
 
     public StandIns()
@@ -31,8 +33,7 @@ public class StandIns
         DWRepGen.DWRepGen objRep = new DWRepGen.DWRepGen();
         objRep.gi.LogFilePath = Directory.CreateDirectory("Logs").FullName + "/";
         objRep.gi.ReportPath = Directory.CreateDirectory("Reports").FullName + "/";
-        objRep.DB = new DBAction("server=" + Settings.INIRead("ServerInformation", "<Server Name>") + ";database=" + Settings.INIRead("ServerInformation", "<Database Name>")
-            + ";uid=" + Settings.INIRead("ServerInformation", "<User Name>") + ";pwd=" + Settings.INIRead("ServerInformation", "<Password>"), 1, "DWRepGenService", "SYSTEM");
+        objRep.DB = new DBAction(ConnectionString, 1, "DWRepGenService", "SYSTEM");
         objRep.Gen = new GeneralFun(objRep.gi.LogFilePath, ref objRep.DB);
         objRep.DWRepSer = new DWRepService(Settings.INIRead("GeneralInformation", "<DW WebService URL>"));
         objRep.FDU = new FileDownloadUpload(objRep.gi.ReportPath, Settings.INIRead("GeneralInformation", "<DocAttch WebService URL>"));

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq; using System.Collections;
 using System.IO;
 using System.Net;
 using AVN.DocAth.Helper;
@@ -130,10 +128,8 @@ using AVN.DocAth.Helper;
                 strm.Close();
                 fs.Close();
             }
-            catch (WebException ex)
+            catch (WebException)
             {
-                // A failure with no server reply, such as a refused connection, has no Response.
-                String status = ((FtpWebResponse)ex.Response)?.StatusDescription;
                 ifUploaded = false;
                 throw;
             }
@@ -148,7 +144,6 @@ using AVN.DocAth.Helper;
             }
 
             FtpWebResponse uploadResponse = (FtpWebResponse)ftpRequest.GetResponse();
-            String value = uploadResponse.StatusDescription;
             if (uploadResponse.StatusCode == FtpStatusCode.ClosingData)
             {
                 ifUploaded = true;

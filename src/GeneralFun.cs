@@ -29,7 +29,7 @@ public class GeneralFun
     {
         // Passes a null location, so the log line ends with "Error encountered! " and nothing
         // after it.
-        ErrorLog(ex, (string)null);
+        ErrorLog(ex, null);
     }
 
     /// <summary>
@@ -210,11 +210,10 @@ public class GeneralFun
     /// <param name="isAppended"></param>
     public void Write(string FileName, string Contents, bool isAppended)
     {
-        string sPath = FileName;
         // With this added newline and the one WriteLine adds, each entry is followed by a blank
         // line.
         Contents = Contents + Environment.NewLine;
-        using (TextWriter twWriter = new StreamWriter(sPath, isAppended))
+        using (TextWriter twWriter = new StreamWriter(FileName, isAppended))
         {
             twWriter.WriteLine(Contents);
             twWriter.Close();

@@ -57,12 +57,12 @@ namespace DWRepGen
         //To Initialize 
         public bool Initialize()
         {
-            string sIniFilePath,sConnstatus;
+            string sStartLogFilePath,sConnstatus;
             bool bReturn;
 
             try {
                 gi.AppPath= System.Windows.Forms.Application.StartupPath;
-                sIniFilePath = gi.AppPath + "\\AVNOfflineReportLog.log";
+                sStartLogFilePath = gi.AppPath + "\\AVNOfflineReportLog.log";
                 sConnstatus = "";
                 gi.sINIPath = gi.AppPath + "\\AVNOfflineRepSettings.ini";
 
@@ -102,12 +102,12 @@ namespace DWRepGen
 
                     if (!System.IO.Directory.Exists(gi.LogFilePath))
                     {
-                        Gen.ErrorLog("Log File folder '" + gi.LogFilePath + "' is not exists. Create folder and re-start service", "INI File Read", sIniFilePath);
+                        Gen.ErrorLog("Log File folder '" + gi.LogFilePath + "' is not exists. Create folder and re-start service", "INI File Read", sStartLogFilePath);
                         bReturn = false;
                     }
                     else if (!System.IO.Directory.Exists(gi.ReportPath))
                     {
-                        Gen.ErrorLog("Report File folder '" + gi.ReportPath + "' is not exists. Create folder and re-start service", "INI File Read", sIniFilePath);
+                        Gen.ErrorLog("Report File folder '" + gi.ReportPath + "' is not exists. Create folder and re-start service", "INI File Read", sStartLogFilePath);
                         bReturn = false;
                     }
                     else
@@ -116,7 +116,7 @@ namespace DWRepGen
                         if (!DB.ValidateSQLConnection(ref sConnstatus))
                         {
                             DB = null;
-                            Gen.ErrorLog("SQL Login Credential is incorrect. Verify and re-start service" + System.Environment.NewLine + sConnstatus, "SQL Connection", sIniFilePath);
+                            Gen.ErrorLog("SQL Login Credential is incorrect. Verify and re-start service" + System.Environment.NewLine + sConnstatus, "SQL Connection", sStartLogFilePath);
                             bReturn = false;
                         }
                         else
@@ -133,7 +133,7 @@ namespace DWRepGen
                 }
                 else
                 {
-                    Gen.ErrorLog("INI File '" + gi.sINIPath + "' is not exists", "INI File Read", sIniFilePath);
+                    Gen.ErrorLog("INI File '" + gi.sINIPath + "' is not exists", "INI File Read", sStartLogFilePath);
                     bReturn = false;
                 }
             }
@@ -325,7 +325,7 @@ namespace DWRepGen
             XmlDocument xmlS=new XmlDocument();
             xmlS.LoadXml("<files>  <filename>NoFile</filename></files>");
             XmlElement root = xmlS.DocumentElement;
-            XmlNodeList reffery = root.GetElementsByTagName("filename");
+            XmlNodeList xmlFiles = root.GetElementsByTagName("filename");
 
             if (sReport_Flag=="C" && sBatch_Status=="INP")
             {
@@ -334,7 +334,7 @@ namespace DWRepGen
 
             try
             {
-                sReturnCode = DWRepSer.FetchReportSatus(sXMLInput, sTemp, ref result, ref status, ref desc, ref txtOutFile, ref sFTPFilePath, ref sFileName, ref reffery);
+                sReturnCode = DWRepSer.FetchReportSatus(sXMLInput, sTemp, ref result, ref status, ref desc, ref txtOutFile, ref sFTPFilePath, ref sFileName, ref xmlFiles);
 
                 if (result == "")
                 {
@@ -387,11 +387,11 @@ namespace DWRepGen
 
                 else if ((sReturnCode == "S" && sBatch_Status == "INP") || (sReturnCode == "F" && sBatch_Status == "INP" && sReport_Flag=="R"))
                 {
-                    string sPath="";
-                    foreach (XmlNode node in reffery)
+                    string sRole="";
+                    foreach (XmlNode node in xmlFiles)
                     {
                         sTempStatus = node[sColStatus].InnerText.Trim();
-                        if ((sTempStatus == "Success"))
+                        if (sTempStatus == "Success")
                         {
                             sFTPFilePath = node["FILE_PATH"].InnerText.Trim();
                             sFileName = node["FILE_NAME"].InnerText.Trim();
@@ -401,7 +401,7 @@ namespace DWRepGen
                             sLocalPath = DWRepDownLoadFile(sFTPFilePath, sFileName);
                             if (File.Exists(sLocalPath))
                             {
-                                if (UploadFileDocAttach(iOuId, sSRCComponent, sUserName, sPath, sLocalPath, "file"))
+                                if (UploadFileDocAttach(iOuId, sSRCComponent, sUserName, sRole, sLocalPath, "file"))
                                 {
                                     File.Delete(sLocalPath);
                                 }

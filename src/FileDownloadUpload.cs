@@ -126,12 +126,6 @@ using AVN.DocAth.Helper;
                     contentLen = fs.Read(buff, 0, buffLength);
                 }
                 strm.Close();
-                fs.Close();
-            }
-            catch (WebException)
-            {
-                ifUploaded = false;
-                throw;
             }
             catch (Exception)
             {
